@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DAL.Taxi;
 using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts;
+using IS.GTNExpert.DAL.Common;
 using IS.GTNExpert.Platform.Core.Data;
 using Xunit;
 
@@ -98,6 +100,32 @@ namespace GTNExpert.Tests
             Assert.Null(_converter.GetFromLocal("51", 7, 2, documents, 2));
             Assert.Null(_converter.GetFromLocal("50", 7, 2, documents, 1));
             Assert.Null(_converter.GetFromLocal("51", 7, 1, documents, 1));
+        }
+
+        [Fact]
+        public void DeleteAllTaxi_RemovesTaxisOfRegionSerieWithPersonsBlocksAndWaybills()
+        {
+            TestDatabase.AddPerson(100, "ИВАНОВ");
+            TestDatabase.AddPerson(200, "ПЕТРОВ");
+            TestDatabase.AddPerson(300, "СИДОРОВ");
+            TestDatabase.AddTaxi(100, "А001АА51", DateTime.Today, null, null, "51", 1);
+            TestDatabase.AddTaxi(200, "В002ВВ51", DateTime.Today, null, null, "51", 2);
+            long otherOfKept = TestDatabase.AddTaxi(200, "Е003ЕЕ77", DateTime.Today, null, null, "77", 3);
+            long otherSerie = TestDatabase.AddTaxi(300, "К004КК77", DateTime.Today, null, null, "77", 4);
+
+            Assert.Equal(2, _converter.DeleteAllTaxi(1));
+
+            using (var unitOfWork = new UnitOfWork(false))
+            {
+                Assert.Equal(new[] { otherOfKept, otherSerie }, unitOfWork.DbSet<Taxi>().Select(x => x.Id).OrderBy(x => x));
+                Assert.Equal(new long?[] { 200, 300 }, unitOfWork.DbSet<Person>().Select(x => x.Number).OrderBy(x => x));
+                Assert.Equal(new[] { "77", "77" }, unitOfWork.DbSet<SpecialDocumentBlock>().Select(x => x.Serie));
+                Assert.Equal(2, unitOfWork.DbSet<RegionReceiptInvoiceWaybill>().Count());
+                Assert.Equal(2, unitOfWork.DbSet<InspectorateReceiptInvoiceWaybill>().Count());
+                Assert.Equal(2, unitOfWork.DbSet<InspectorateSpecialDocumentBlock>().Count());
+                Assert.Equal(2, unitOfWork.DbSet<SpecialDocument>().Count());
+                Assert.Equal(2, unitOfWork.DbSet<SpecialDocumentState>().Count());
+            }
         }
     }
 }

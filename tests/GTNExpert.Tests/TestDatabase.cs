@@ -70,13 +70,20 @@ namespace GTNExpert.Tests
         }
 
         /// <summary>
-        /// Бланк серии serie в новом блоке накладной области
+        /// Выданный бланк серии serie в новом блоке накладных области и инспекции
         /// </summary>
         public static SpecialDocument AddDocument(UnitOfWork unitOfWork, string serie, int number, long subtype_Id)
         {
             var block = new SpecialDocumentBlock { Serie = serie, Subtype_Id = subtype_Id, StartNumber = number, EndNumber = number };
             unitOfWork.DbSet<RegionReceiptInvoiceWaybill>().Add(new RegionReceiptInvoiceWaybill()).SpecialDocumentBlock.Add(block);
+            block.InspectorateSpecialDocumentBlock.Add(new InspectorateSpecialDocumentBlock
+            {
+                StartNumber = number,
+                EndNumber = number,
+                InspectorateReceiptInvoiceWaybill = new InspectorateReceiptInvoiceWaybill()
+            });
             var document = new SpecialDocument(number, "", 0, true, block);
+            document.SpecialDocumentState.Add(new SpecialDocumentState(DateTime.Today, 4, null, null, null));
             block.SpecialDocument.Add(document);
             return document;
         }
