@@ -15,9 +15,9 @@ namespace IS.GTNExpert.Core.Data
         public DateTime BirthDate { get; set; }
         public string Birthplace { get; set; }
         public bool Sex { get; set; }
-        public ActivityType ActivityType { get; set; }
-        public PhysicalPersonType PhysicalPersonType { get; set; }
-        public Country Citizenship { get; set; }
+        public virtual ActivityType ActivityType { get; set; }
+        public virtual PhysicalPersonType PhysicalPersonType { get; set; }
+        public virtual Country Citizenship { get; set; }
 
         /// <summary>
         /// Фамилия, имя, отчество
@@ -43,8 +43,8 @@ namespace IS.GTNExpert.Core.Data
     {
         public string Ogrn { get; set; }
         public string Kpp { get; set; }
-        public ActivityType ActivityType { get; set; }
-        public JuridicalPersonType JuridicalPersonType { get; set; }
+        public virtual ActivityType ActivityType { get; set; }
+        public virtual JuridicalPersonType JuridicalPersonType { get; set; }
 
         /// <summary>
         /// Наименование

@@ -10,19 +10,19 @@ namespace IS.GTNExpert.Platform.Core.Data
     {
         public DateTime OperationDate { get; set; }
         public long OperationType_Id { get; set; }
-        public OperationType OperationType { get; set; }
+        public virtual OperationType OperationType { get; set; }
         public long Inspector_Id { get; set; }
-        public Inspector Inspector { get; set; }
+        public virtual Inspector Inspector { get; set; }
         public long? Person_Id { get; set; }
-        public Person Person { get; set; }
+        public virtual Person Person { get; set; }
         /// <summary>
         /// Оплаченные действия
         /// </summary>
-        public ICollection<PaidAction> PaidAction { get; set; } = new List<PaidAction>();
+        public virtual ICollection<PaidAction> PaidAction { get; set; } = new List<PaidAction>();
         /// <summary>
         /// Спецпродукция операции
         /// </summary>
-        public ICollection<OperationSpecialDocument> OperationSpecialDocument { get; set; } = new List<OperationSpecialDocument>();
+        public virtual ICollection<OperationSpecialDocument> OperationSpecialDocument { get; set; } = new List<OperationSpecialDocument>();
     }
 
     /// <summary>
@@ -63,8 +63,8 @@ namespace IS.GTNExpert.Platform.Core.Data
     {
         public long Operation_Id { get; set; }
         public long? SpecialDocument_Id { get; set; }
-        public SpecialDocument SpecialDocument { get; set; }
+        public virtual SpecialDocument SpecialDocument { get; set; }
         public long? SpecialDocumentType_Id { get; set; }
-        public SpecialDocumentType SpecialDocumentType { get; set; }
+        public virtual SpecialDocumentType SpecialDocumentType { get; set; }
     }
 }

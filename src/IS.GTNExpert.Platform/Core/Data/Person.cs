@@ -26,7 +26,7 @@ namespace IS.GTNExpert.Platform.Core.Data
             }
         }
         public long? Region_Id { get; set; }
-        public Region Region { get; set; }
+        public virtual Region Region { get; set; }
         public long Inspectorate_Id { get; set; }
         public long CreatedInspectorate_Id { get; set; }
         /// <summary>

@@ -25,11 +25,11 @@ namespace IS.GTNExpert.Platform.Core.Data
         public string Note { get; set; }
         public bool IsActive { get; set; }
         public long SpecialDocumentBlock_Id { get; set; }
-        public SpecialDocumentBlock SpecialDocumentBlock { get; set; }
+        public virtual SpecialDocumentBlock SpecialDocumentBlock { get; set; }
         /// <summary>
         /// Состояния бланка
         /// </summary>
-        public ICollection<SpecialDocumentState> SpecialDocumentState { get; set; } = new List<SpecialDocumentState>();
+        public virtual ICollection<SpecialDocumentState> SpecialDocumentState { get; set; } = new List<SpecialDocumentState>();
 
         /// <summary>
         /// Последнее состояние бланка
@@ -61,9 +61,9 @@ namespace IS.GTNExpert.Platform.Core.Data
         public string Note { get; set; }
         public long SpecialDocument_Id { get; set; }
         public long SpecialDocumentStateType_Id { get; set; }
-        public SpecialDocumentStateType SpecialDocumentStateType { get; set; }
+        public virtual SpecialDocumentStateType SpecialDocumentStateType { get; set; }
         public long? Inspector_Id { get; set; }
-        public Inspector Inspector { get; set; }
+        public virtual Inspector Inspector { get; set; }
     }
 
     /// <summary>
@@ -73,14 +73,14 @@ namespace IS.GTNExpert.Platform.Core.Data
     {
         public string Serie { get; set; }
         public long Subtype_Id { get; set; }
-        public Subtype Subtype { get; set; }
+        public virtual Subtype Subtype { get; set; }
         public int StartNumber { get; set; }
         public int EndNumber { get; set; }
         public decimal Price { get; set; }
         public bool IsCreatedInInspectorate { get; set; }
         public long RegionReceiptInvoiceWaybill_Id { get; set; }
-        public ICollection<SpecialDocument> SpecialDocument { get; set; } = new List<SpecialDocument>();
-        public ICollection<InspectorateSpecialDocumentBlock> InspectorateSpecialDocumentBlock { get; set; } = new List<InspectorateSpecialDocumentBlock>();
+        public virtual ICollection<SpecialDocument> SpecialDocument { get; set; } = new List<SpecialDocument>();
+        public virtual ICollection<InspectorateSpecialDocumentBlock> InspectorateSpecialDocumentBlock { get; set; } = new List<InspectorateSpecialDocumentBlock>();
     }
 
     /// <summary>
@@ -91,9 +91,9 @@ namespace IS.GTNExpert.Platform.Core.Data
         public int StartNumber { get; set; }
         public int EndNumber { get; set; }
         public long SpecialDocumentBlock_Id { get; set; }
-        public SpecialDocumentBlock SpecialDocumentBlock { get; set; }
+        public virtual SpecialDocumentBlock SpecialDocumentBlock { get; set; }
         public long InspectorateReceiptInvoiceWaybill_Id { get; set; }
-        public InspectorateReceiptInvoiceWaybill InspectorateReceiptInvoiceWaybill { get; set; }
+        public virtual InspectorateReceiptInvoiceWaybill InspectorateReceiptInvoiceWaybill { get; set; }
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ namespace IS.GTNExpert.Platform.Core.Data
     /// </summary>
     public class InspectorateReceiptInvoiceWaybill : DomainObject
     {
-        public ICollection<InspectorateSpecialDocumentBlock> InspectorateSpecialDocumentBlock { get; set; } = new List<InspectorateSpecialDocumentBlock>();
+        public virtual ICollection<InspectorateSpecialDocumentBlock> InspectorateSpecialDocumentBlock { get; set; } = new List<InspectorateSpecialDocumentBlock>();
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ namespace IS.GTNExpert.Platform.Core.Data
     /// </summary>
     public class RegionReceiptInvoiceWaybill : DomainObject
     {
-        public ICollection<SpecialDocumentBlock> SpecialDocumentBlock { get; set; } = new List<SpecialDocumentBlock>();
+        public virtual ICollection<SpecialDocumentBlock> SpecialDocumentBlock { get; set; } = new List<SpecialDocumentBlock>();
     }
 
     /// <summary>
