@@ -88,7 +88,8 @@ namespace SqlServerStandIn
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
             sql = Regex.Replace(sql, @"^INSERT \[", "INSERT INTO [");
             sql = Regex.Replace(sql, @"^DELETE \[", "DELETE FROM [");
-            sql = Regex.Replace(sql, @"\r?\nSELECT \[", ";\nSELECT [");
+            if (sql.StartsWith("INSERT"))
+                sql = Regex.Replace(sql, @"\r?\nSELECT \[", ";\nSELECT [");
             Match top;
             while ((top = Regex.Match(sql, @"SELECT TOP \((\d+)\) ")).Success)
             {

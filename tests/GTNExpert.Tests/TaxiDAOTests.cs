@@ -44,8 +44,10 @@ namespace GTNExpert.Tests
             }
             using (var unitOfWork = new UnitOfWork(false))
             {
-                taxi = new TaxiDAO(unitOfWork).GetById(id);
+                new TaxiDAO(unitOfWork).Load(id);
+                taxi = unitOfWork.DbSet<Taxi>().Local.Single();
                 Assert.Equal("В002ВВ51", taxi.GRZ);
+                Assert.Equal(1, taxi.Inspector.Id);
                 Assert.Equal(9, Assert.Single(taxi.PaidAction).Charge_Id);
             }
         }
