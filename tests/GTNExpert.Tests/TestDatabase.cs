@@ -37,7 +37,7 @@ namespace GTNExpert.Tests
             Current.Inspectorate_Id = 1;
         }
 
-        public static PhysicalPerson AddPerson(long number, string surname)
+        public static void AddPerson(long number, string surname)
         {
             using (var unitOfWork = new UnitOfWork(false))
             {
@@ -46,7 +46,6 @@ namespace GTNExpert.Tests
                 person.Surname = surname;
                 person.IsActive = true;
                 unitOfWork.Commit();
-                return person;
             }
         }
 
@@ -60,7 +59,7 @@ namespace GTNExpert.Tests
                 var taxi = new Taxi { OperationDate = date, OperationType_Id = 1, GRZ = grz, EndDateCertificate = end, CancellationDate = cancellation };
                 taxi.OperationSpecialDocument.Add(new OperationSpecialDocument
                 {
-                    SpecialDocument = AddDocument(unitOfWork, serie, number, 2),
+                    SpecialDocument = AddDocument(unitOfWork, serie, number),
                     SpecialDocumentType_Id = PlatformSpecialDocumentTypeConsts.TaxiResolution
                 });
                 new TaxiDAO(unitOfWork).Save(taxi, 1, false, out string error, personNumber, 7, 8, null);
@@ -72,9 +71,9 @@ namespace GTNExpert.Tests
         /// <summary>
         /// Выданный бланк серии serie в новом блоке накладных области и инспекции
         /// </summary>
-        public static SpecialDocument AddDocument(UnitOfWork unitOfWork, string serie, int number, long subtype_Id)
+        private static SpecialDocument AddDocument(UnitOfWork unitOfWork, string serie, int number)
         {
-            var block = new SpecialDocumentBlock { Serie = serie, Subtype_Id = subtype_Id, StartNumber = number, EndNumber = number };
+            var block = new SpecialDocumentBlock { Serie = serie, Subtype_Id = 2, StartNumber = number, EndNumber = number };
             unitOfWork.DbSet<RegionReceiptInvoiceWaybill>().Add(new RegionReceiptInvoiceWaybill()).SpecialDocumentBlock.Add(block);
             block.InspectorateSpecialDocumentBlock.Add(new InspectorateSpecialDocumentBlock
             {
