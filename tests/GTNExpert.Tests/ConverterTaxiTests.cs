@@ -71,6 +71,8 @@ namespace GTNExpert.Tests
             var person = (PhysicalPerson)_converter.CreatePersonMurmansk("Сидоров Иван Петрович", "", "", "", "Мурманск", null, 1, "ИП", _log.Add, _persons);
             Assert.Equal(PhysicalPersonTypeConsts.IP, person.PhysicalPersonType.Id);
             Assert.Equal("СИДОРОВ ИВАН ПЕТРОВИЧ", person.Name);
+            person = (PhysicalPerson)_converter.CreatePersonMurmansk("ИП Кузнецов Олег Иванович", "", "", "", "Мурманск", null, 1, "ИП", _log.Add, _persons);
+            Assert.Equal(new[] { "КУЗНЕЦОВ", "ОЛЕГ", "ИВАНОВИЧ" }, new[] { person.Surname, person.Firstname, person.Middlename });
 
             var older = new PhysicalPerson { Surname = "ПЕТРОВ", Firstname = "ПЕТР", Middlename = "ПЕТРОВИЧ", Version = 1 };
             var newer = new PhysicalPerson { Surname = "ПЕТРОВ", Firstname = "ПЕТР", Middlename = "ПЕТРОВИЧ", Version = 2 };

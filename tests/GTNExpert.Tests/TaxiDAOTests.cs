@@ -70,6 +70,7 @@ namespace GTNExpert.Tests
         {
             TestDatabase.AddTaxi(100, "А001АА51", new DateTime(2026, 1, 10), new DateTime(2027, 1, 10), null, "51", 1);
             TestDatabase.AddTaxi(100, "В002ВВ51", new DateTime(2026, 1, 10), new DateTime(2027, 1, 10), new DateTime(2026, 3, 1), "51", 2);
+            TestDatabase.AddTaxi(100, "С003СС51", new DateTime(2026, 1, 10), null, new DateTime(2026, 3, 1), "51", 3);
             using (var unitOfWork = new UnitOfWork(false))
             {
                 var dao = new TaxiDAO(unitOfWork);
@@ -82,6 +83,8 @@ namespace GTNExpert.Tests
                 Assert.True(dao.CheckExists("В002ВВ51", new DateTime(2026, 2, 1), out start, out end));
                 Assert.Equal(new DateTime(2026, 3, 1), end);
                 Assert.False(dao.CheckExists("В002ВВ51", new DateTime(2026, 4, 1), out start, out end));
+                Assert.True(dao.CheckExists("С003СС51", new DateTime(2026, 2, 1), out start, out end));
+                Assert.Equal(new DateTime(2026, 3, 1), end);
             }
         }
 

@@ -419,6 +419,7 @@ namespace DAL.Taxi
 
                     if (orgForm.ToUpper().Trim() == "ИП") isIP = true;
 
+                    if (name.Trim().ToUpper().IndexOf("ИП ") == 0) name = name.Trim().Substring(3).Trim();
 
 
                     string[] fios = name.Replace("  ", " ").Split(' ');

@@ -62,7 +62,7 @@ namespace IS.GTNExpert.DAL.Taxi
             {
                 startDate = q.First().OperationDate;
                 if (q.First().CancellationDate != null &&
-                    q.First().CancellationDate < q.First().EndDateCertificate)
+                    (q.First().EndDateCertificate == null || q.First().CancellationDate < q.First().EndDateCertificate))
                     endDate = q.First().CancellationDate;
                 else
                     endDate = q.First().EndDateCertificate;
