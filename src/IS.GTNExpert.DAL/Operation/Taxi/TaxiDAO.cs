@@ -25,7 +25,7 @@ namespace IS.GTNExpert.DAL.Taxi
         /// <param name="id">Id операции</param>
         public override Core.Data.Taxi GetById(long id)
         {
-            Core.Data.Taxi operation = DbSet.Include(x => x.OperationType).Include(x => x.Inspector).Single(x => x.Id == id); ;
+            Core.Data.Taxi operation = DbSet.Include(x => x.OperationType).Include(x => x.Inspector).Single(x => x.Id == id);
             new OperationSpecialDocumentDAO(_unitOfWork).Load(id);
             new PaidActionDAO(_unitOfWork).Load(id);
             return operation;
@@ -40,7 +40,7 @@ namespace IS.GTNExpert.DAL.Taxi
         }
         public override void Save(Core.Data.Taxi operation, long inspector_Id, bool isEdit, out string errorMessage, long personNumber, long? paymentDocument_Id, long? charge_Id, long? oldCharge_Id, bool isTrackerEnabled = true)
         {
-            IS.GTNExpert.Platform.Core.Data.OperationSpecialDocument docWithType = ((Platform.Core.Data.Operation)operation).OperationSpecialDocument.Where(x => (x.SpecialDocumentType_Id ?? x.SpecialDocumentType.Id) == PlatformSpecialDocumentTypeConsts.Checkup).FirstOrDefault();
+            IS.GTNExpert.Platform.Core.Data.OperationSpecialDocument docWithType = operation.OperationSpecialDocument.Where(x => (x.SpecialDocumentType_Id ?? x.SpecialDocumentType.Id) == PlatformSpecialDocumentTypeConsts.Checkup).FirstOrDefault();
 
             base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, true);
             
