@@ -70,7 +70,7 @@ namespace DAL.Taxi
             _unitOfWork = new UnitOfWork(false);
             _addLog = addLog;
             var regionNameForSerie = Current.RegionCode.ToString();
-            if (regionNameForSerie.ToString().Length == 1) _serie = "0" + regionNameForSerie;
+            if (regionNameForSerie.Length == 1) _serie = "0" + regionNameForSerie;
             else _serie = regionNameForSerie;
 
         }
@@ -85,7 +85,7 @@ namespace DAL.Taxi
             _addLog = addLog;
             _goProgresBar = goProgresBar;
             var regionNameForSerie = Current.RegionCode.ToString();
-            if (regionNameForSerie.ToString().Length == 1) _serie = "0" + regionNameForSerie;
+            if (regionNameForSerie.Length == 1) _serie = "0" + regionNameForSerie;
             else _serie = regionNameForSerie;
 
 
@@ -177,7 +177,7 @@ namespace DAL.Taxi
                         codeRegionFromString = Convert.ToInt32(ClearIntValueInString(regionUpper));
                         region = _unitOfWork.DbSet<Region>().SingleOrDefault(x => x.Code == codeRegionFromString);
                     }
-                    else region = _unitOfWork.DbSet<Region>().SingleOrDefault(x => x.Code == (int)Current.RegionCode);
+                    else region = _unitOfWork.DbSet<Region>().SingleOrDefault(x => x.Code == Current.RegionCode);
                 }
             }
             catch
@@ -317,7 +317,7 @@ namespace DAL.Taxi
                     }
                     else
                     {
-                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Name);
+                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Name);
                         person.Region = _unitOfWork.DbSet<Region>().Single(x => x.Id == person.Region_Id);
                     }
                     if (countryCode == 0) countryCode = 643;
@@ -343,7 +343,7 @@ namespace DAL.Taxi
                     }
                     else
                     {
-                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Name);
+                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Name);
                         person.Region = _unitOfWork.DbSet<Region>().Single(x => x.Id == person.Region_Id);
                     }
                     person.Inspectorate_Id = inspectorateId;
@@ -457,7 +457,7 @@ namespace DAL.Taxi
                     }
                     else
                     {
-                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Name);
+                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Name);
                         person.Region = _unitOfWork.DbSet<Region>().Single(x => x.Id == person.Region_Id);
                     }
                     if (countryCode == 0) countryCode = 643;
@@ -483,7 +483,7 @@ namespace DAL.Taxi
                     }
                     else
                     {
-                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == (int)Current.RegionCode).Name);
+                        person.Address = new Address("", "", "", "", city.ToUpper(), "", "", "", "", "", "", _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Id, _unitOfWork.DbSet<Region>().Single(x => x.Code == Current.RegionCode).Name);
                         person.Region = _unitOfWork.DbSet<Region>().Single(x => x.Id == person.Region_Id);
                     }
                     person.Inspectorate_Id = inspectorateId;
@@ -650,7 +650,7 @@ namespace DAL.Taxi
         /// <returns>Возвращает количество удалённых такси</returns>
         public int DeleteAllTaxi(long inspectorate_Id)
         {
-            int DelAE = 0;
+            int countDeletedTaxi = 0;
             using (var unitOfWork = new UnitOfWork(false))
             {
                 var taxis = unitOfWork.DbSet<IS.GTNExpert.Core.Data.Taxi>().Include(x => x.Person).Include(x => x.OperationSpecialDocument.Select(e => e.SpecialDocument.SpecialDocumentBlock.InspectorateSpecialDocumentBlock)).Where(x => x.OperationSpecialDocument.Any(e => e.SpecialDocument.SpecialDocumentBlock.Serie == _serie));
@@ -666,7 +666,7 @@ namespace DAL.Taxi
                         using (UnitOfWork unitOfWorkTaxi = new UnitOfWork(false))
                         {
                             new TaxiDAO(unitOfWorkTaxi).DeleteAndCommit(taxi);
-                            DelAE++;
+                            countDeletedTaxi++;
                             using (UnitOfWork unitOfWorkPerson = new UnitOfWork(false))
                             {
                                 PersonDAO pDAO = new PersonDAO(unitOfWorkPerson);
@@ -715,7 +715,7 @@ namespace DAL.Taxi
             }
 
 
-            return DelAE;
+            return countDeletedTaxi;
         }
 
     }
